@@ -27,14 +27,14 @@ namespace SelvoVan.AlarmWatchServer.AlarmWatchServerConfiguration
 
     private ModificationRecord modificationRecord;
 
-    private List<AWPIServerConfiguration> awpiServers;
+    private List<AWPIServerConfiguration> awpiServers = new List<AWPIServerConfiguration>();
 
-    private List<AWPIClientConfiguration> awpiClients;
+    private List<AWPIClientConfiguration> awpiClients = new List<AWPIClientConfiguration>();
 
-    private List<User> users;
+    private List<User> users = new List<User>();
 
     //store additional helper types to be used by serializer
-    private static List<Type> extraTypes;
+    private static List<Type> extraTypes = new List<Type>();
 
     #region Public Accessors
 
@@ -98,16 +98,13 @@ namespace SelvoVan.AlarmWatchServer.AlarmWatchServerConfiguration
     public static AlarmWatchServerConfig Open(string filePath, string configurationObjectDirectory)
     {
       // The discovered types go into the static extraTypes, which Save and GetConfigurationString
-      // read later. Open must run before either of them, or extraTypes is still null when ToArray
-      // is called.
+      // read later.
       extraTypes = AWPIConfigurationDiscovery.FindAWPIConfigurationObjects(configurationObjectDirectory);
 
       Trace.WriteLine("Opening config file");
       AlarmWatchServerConfig config = (AlarmWatchServerConfig)Open(filePath, typeof (AlarmWatchServerConfig), extraTypes.ToArray(), true);
       
-      // A null result from the base Open gives a fresh configuration bound to filePath. Its lists
-      // stay null, so the lookups, Save and GetConfigurationString would fail on it until the
-      // lists are assigned.
+      // A null result from the base Open gives a fresh configuration bound to filePath.
       if (config == null)
         config = new AlarmWatchServerConfig(filePath);
 
@@ -125,8 +122,6 @@ namespace SelvoVan.AlarmWatchServer.AlarmWatchServerConfiguration
 
     private void CorrectObjectLibraryDirectories()
     {
-      // Throws if awpiClients or awpiServers is null, for example on a configuration created by
-      // the fallback in Open.
       foreach (AWPIConfiguration.AWPIBaseConfiguration.AWPIBaseConfiguration client in this.awpiClients)
       {
         client.ObjectLibraryDirectory = AppDomain.CurrentDomain.BaseDirectory;
@@ -148,8 +143,7 @@ namespace SelvoVan.AlarmWatchServer.AlarmWatchServerConfiguration
     /// </summary>
     public User GetUser(string userName)
     {
-      // Lookups lock on this instance. The removal methods call the lookups but then change the
-      // list after the lock is released.
+      // Lookups and removals lock on this instance.
       lock (this)
       {
         foreach (User user in Users)
@@ -244,17 +238,23 @@ namespace SelvoVan.AlarmWatchServer.AlarmWatchServerConfiguration
     /// </summary>
     public void Remove(string name)
     {
-      User user = GetUser(name);
+      lock (this)
+      {
+        User user = GetUser(name);
 
-      if (user != null)
-        Users.Remove(user);
+        if (user != null)
+          Users.Remove(user);
+      }
     }
 
     // Used to remove Servers, Clients and Users
     public void Remove(System.Guid guid)
     {
       // Attempt to remove AWPIServer, if not attempt to remove AWPIClient, if not try to remove user
-      if (!RemoveServer(guid) && !RemoveClient(guid)) RemoveUser(guid);
+      lock (this)
+      {
+        if (!RemoveServer(guid) && !RemoveClient(guid)) RemoveUser(guid);
+      }
     }
 
     /// <summary>
