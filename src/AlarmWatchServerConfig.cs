@@ -389,10 +389,10 @@ namespace SelvoVan.AlarmWatchServer.AlarmWatchServerConfiguration
       }
       if (this.Users != null)
       {
-        foreach (User _User in this.Users)
+        foreach (User user in this.Users)
         {
-          if (_User != null)
-            rVal.Users.Add((User)_User.Clone());
+          if (user != null)
+            rVal.Users.Add((User)user.Clone());
         }
       }
 
