@@ -320,7 +320,7 @@ namespace SelvoVan.AlarmWatchServer.AlarmWatchServerConfiguration
     {
       // Works on a clone so that the passwords are stripped only from the copy; the live
       // configuration keeps its passwords and can still be saved.
-      AlarmWatchServerConfig loggedConfig = (AlarmWatchServerConfig)this.Clone(); ;
+      AlarmWatchServerConfig loggedConfig = (AlarmWatchServerConfig)this.Clone();
 
       //We don't want to log passwords - but we want to see the configurations
       foreach (AWPIServerConfiguration server in loggedConfig.AWPIServers)
@@ -341,9 +341,7 @@ namespace SelvoVan.AlarmWatchServer.AlarmWatchServerConfiguration
       // Serializes with this instance's type and the discovered extra types, so the logged XML
       // lists the same plug-in configuration types as the saved file.
       byte[] b = loggedConfig.Serialize(this.GetType(), extraTypes.ToArray(), true);
-      string str = System.Text.UTF8Encoding.UTF8.GetString(b);
-
-      return str;
+      return Encoding.UTF8.GetString(b);
     }
     #endregion
 
